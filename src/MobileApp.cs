@@ -392,6 +392,10 @@ namespace Trigger {
                         scoreId => {
                             _scoreId = scoreId;
                             Debug.Log("score id: " + _scoreId);
+                            Service<LeaderboardService>.I.CheckScore(_scoreId, _sessionScore, rank => {
+                                _scoreRank = rank;
+                                ResultRankLabel.text = string.Format("{0:N0}", rank);
+                            });
                         },
                         error => {
                             ResultRankLabel.text = "POST ERROR";
@@ -830,6 +834,7 @@ namespace Trigger {
                 var current = (float)(DateTime.UtcNow - _zeroTime).TotalSeconds;
                 var nextStory = _activeStory.Start - current;
                 Debug.Log(string.Format("MobileApp.AnimEvent_Hibernate: enter low power idle mode for {0} seconds", nextStory));
+                NativeIdle.EnterIdle(nextStory);
             } else {
                 Debug.Log("MobileApp.AnimEvent_Hibernate: no more stories so don't enter low power idle mode");
             }

@@ -11,6 +11,8 @@ namespace Trigger.Service
 	{
 		public TextAsset OfflineLeaderboard;
 
+		public string ServerUrl = "http://leaderboard.example/";
+
 		string _cachedLeaderboard;
 
 		readonly List<string> _initials = new List<string> { "MEK", "TAL", "ZOO", "MPA", "CAM", "BLT", "TAC", "PPP", "TRE", "QIZ" };
@@ -38,7 +40,7 @@ namespace Trigger.Service
 				completionHandler(scores);
 				yield break;
 			}
-			var www = new WWW("http://leaderboard.example/api/get_leaderboard");
+			var www = new WWW(ServerUrl + "api/get_leaderboard");
 			yield return www;
 			if (string.IsNullOrEmpty(www.error)) {
 				var json = new Json(www.text);
@@ -72,7 +74,7 @@ namespace Trigger.Service
 				completionHandler(rank);
 				yield break;
 			}
-			var www = new WWW("http://leaderboard.example/api/check_score?score_id=" + WWW.EscapeURL(scoreId));
+			var www = new WWW(ServerUrl + "api/check_score?score_id=" + WWW.EscapeURL(scoreId));
 			yield return www;
 			if (string.IsNullOrEmpty(www.error)) {
 				var json = new Json(www.text);
@@ -152,7 +154,7 @@ namespace Trigger.Service
 		{
 			var secret = (score * 123) % 456;
 			var postData = new byte[] { 20, 20, 20, 20 };
-			var www = new WWW("http://leaderboard.example/api/post_score?score=" + score + "&secret=" + secret, postData);
+			var www = new WWW(ServerUrl + "api/post_score?score=" + score + "&secret=" + secret, postData);
 			yield return www;
 			if (string.IsNullOrEmpty(www.error)) {
 				var json = new Json(www.text);
@@ -182,7 +184,7 @@ namespace Trigger.Service
 				yield break;
 			}
 			var postData = new byte[] { 20, 20, 20, 20 };
-			var www = new WWW("http://leaderboard.example/api/enter_initials?score_id=" + WWW.EscapeURL(scoreId) + "&initials=" + WWW.EscapeURL(initials), postData);
+			var www = new WWW(ServerUrl + "api/enter_initials?score_id=" + WWW.EscapeURL(scoreId) + "&initials=" + WWW.EscapeURL(initials), postData);
 			yield return www;
 			if (string.IsNullOrEmpty(www.error)) {
 				var json = new Json(www.text);

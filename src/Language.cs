@@ -1,0 +1,7 @@
+namespace Trigger
+{
+	public static class Language
+	{
+		public static string Current = "en";
+	}
+}
