@@ -144,7 +144,12 @@ namespace UnityEngine
 
 	public class CanvasGroup : Component
 	{
-		public float alpha = 1;
+		float _alpha = 1;
+
+		public float alpha {
+			get { return _alpha; }
+			set { _alpha = Math.Clamp(value, 0, 1); }
+		}
 	}
 
 	public class Animator : Behaviour
