@@ -28,7 +28,6 @@ namespace UnityEngine
 
 		public static Texture2D blackTexture => new Texture2D(4, 4, TextureFormat.RGB24, false);
 
-		public Color32[] GetPixels32() => (Color32[])_pixels.Clone();
 		public void SetPixels32(Color32[] colors) => _pixels = (Color32[])colors.Clone();
 		public void Apply() { }
 

@@ -1,6 +1,5 @@
 // Stands in for the Unity engine: transforms, with parent, children and sibling order.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -29,10 +28,6 @@ namespace UnityEngine
 		public int childCount => Children.Count;
 
 		public Transform GetChild(int index) => Children[index];
-
-		public Transform Find(string name) => Children.FirstOrDefault(c => c.name == name);
-
-		public int GetSiblingIndex() => _parent.Children.IndexOf(this);
 
 		public void SetAsFirstSibling()
 		{

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -102,8 +103,8 @@ namespace Trigger.Tests
 				var stack = scene.App.CardStack;
 				stack.DisableTopCardEditting(EditOption.PHOTO);
 				scene.Type("wait 0.6");
-				Assert.Equal(0, stack.transform.GetChild(1).Find("PhotoTooltip").GetComponent<CanvasGroup>().alpha);
-				Assert.Equal(1, stack.transform.GetChild(1).Find("NameTooltip").GetComponent<CanvasGroup>().alpha);
+				var alphas = stack.transform.GetChild(1).GetComponentsInChildren<TooltipView>().Select(t => (t.name, t.CanvasGroup.alpha));
+				Assert.Equal(new[] { ("PhotoTooltip", 0f), ("NameTooltip", 1f), ("PositionTooltip", 1f) }, alphas);
 				stack.SwapCardOrder();
 				stack.ResolveCards();
 				Assert.Equal("Card1", stack.transform.GetChild(1).name);
