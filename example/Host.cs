@@ -159,12 +159,14 @@ namespace Trigger.Example
 		static void Send(string objectName, string methodName, string argument)
 		{
 			var target = GameObject.Find(objectName);
-			var receiver = target?.GetComponents<Component>().FirstOrDefault(c => c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
-			if (receiver == null) {
+			var (receiver, method) = (target?.GetComponents<Component>() ?? new Component[0])
+				.Select(c => (c, c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)))
+				.FirstOrDefault(r => r.Item2 != null);
+			if (method == null) {
 				Console.WriteLine($"no {objectName} with {methodName}");
 				return;
 			}
-			var parameterType = receiver.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetParameters().FirstOrDefault()?.ParameterType;
+			var parameterType = method.GetParameters().FirstOrDefault()?.ParameterType;
 			object value = argument;
 			if (parameterType == typeof(PointerEventData)) {
 				if (!((Behaviour)receiver).enabled) {
