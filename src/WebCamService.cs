@@ -33,8 +33,8 @@ namespace Trigger
             set
             {
                 _doFront = value;
-                (value ? _backTexture : _frontTexture).Stop();
-                (value ? _frontTexture : _backTexture).Play();
+                (value ? _backTexture : _frontTexture)?.Stop();
+                (value ? _frontTexture : _backTexture)?.Play();
                 NativeCamera.SetContinuousAutoFocus();
                 NativeCamera.SetContinuousAutoExposure();
                 NativeCamera.SetContinuousAutoWhiteBalance();
@@ -45,7 +45,7 @@ namespace Trigger
         {
             isFrontFacing = _doFront;
             var texture = _doFront ? _frontTexture : _backTexture;
-            return texture.isPlaying ? texture : null;
+            return texture != null && texture.isPlaying ? texture : null;
         }
     }
 }

@@ -80,7 +80,8 @@ namespace UnityEngine
 	// A phone held upright: the sensor's frame is landscape and turned 90 degrees.
 	public class WebCamTexture : Texture
 	{
-		public static WebCamDevice[] devices => new[] {
+		// a test may set a device with fewer cameras
+		public static WebCamDevice[] devices = {
 			new WebCamDevice { name = "Back Camera", isFrontFacing = false },
 			new WebCamDevice { name = "Front Camera", isFrontFacing = true },
 		};

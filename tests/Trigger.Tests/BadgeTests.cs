@@ -97,6 +97,25 @@ namespace Trigger.Tests
 		}
 
 		[Fact]
+		public void FlipOnADeviceWithOnlyABackCameraShowsBlack()
+		{
+			var devices = WebCamTexture.devices;
+			WebCamTexture.devices = new[] { devices[0] };
+			try {
+				using (var scene = new Scene()) {
+					var image = scene.App.CameraWebCamView.GetComponent<RawImage>();
+					scene.Type("send MobileApp AnimEvent_RequestPermissions", "wait 0");
+					Assert.Equal(Color.white, image.color);
+					scene.Type("send MobileApp ButtonEvent_CameraFlip", "wait 0");
+					Assert.Null(image.texture);
+					Assert.Equal(Color.black, image.color);
+				}
+			} finally {
+				WebCamTexture.devices = devices;
+			}
+		}
+
+		[Fact]
 		public void CardStackSwapsOrderAndEditsOnlyTheTopCard()
 		{
 			using (var scene = new Scene()) {
