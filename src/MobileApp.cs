@@ -221,11 +221,11 @@ namespace Trigger {
             bool debugZero1 = Input.GetKeyUp("1");
             bool debugZero2 = Input.GetKeyUp("2");
             bool debugZero3 = Input.GetKeyUp("3");
-            bool debugZero7 = Input.GetKeyUp("4");
-            bool debugZero8 = Input.GetKeyUp("5");
-            bool debugZero15 = Input.GetKeyUp(KeyCode.T);
-            bool debugRed = Input.GetKeyUp(KeyCode.R);
-            bool debugZero24 = Input.GetKeyUp("0");
+            bool debugZero4 = Input.GetKeyUp("4");
+            bool debugZero5 = Input.GetKeyUp("5");
+            bool debugZeroT = Input.GetKeyUp(KeyCode.T);
+            bool debugZeroR = Input.GetKeyUp(KeyCode.R);
+            bool debugZero0 = Input.GetKeyUp("0");
 
             if (Input.touchCount == 4) {
                 _debugTouchTime += Time.deltaTime;
@@ -316,24 +316,24 @@ namespace Trigger {
         }
 
         //Video 2 Resync
-        if(debugRed){
+        if(debugZeroR){
             ReSync(164016);
         }
 
         //Video 3 Resync
-        if(debugZero7){
+        if(debugZero4){
             ReSync(164017);
         }
         //Video 4 Resync
-        if(debugZero8){
+        if(debugZero5){
             ReSync(164018);
         }
         //Video 5 Resync
-        if(debugZero15){
+        if(debugZeroT){
             ReSync(164019);
         }
          //Video 6 Resync
-        if(debugZero24){
+        if(debugZero0){
             ReSync(164020);
         }
 
