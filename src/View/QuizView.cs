@@ -70,17 +70,17 @@ namespace Trigger.View
 
             if (seconds > 0)
             {
-                return 0;
+                return (int)Quizzes.WAITING;
             }
 
             if (!AnswerButtons[_quiz.Correct].interactable)
             {
-                return 1;
+                return (int)Quizzes.CORRECT;
             }
             
             if (AnswerButtons.All(b => b.interactable))
             {
-                return 3;
+                return (int)Quizzes.NO_ANSWER;
             }
 
             CorrectGroups[_quiz.Correct].gameObject.SetActive(true);
@@ -94,7 +94,7 @@ namespace Trigger.View
                 }
             }
             
-            return 2;
+            return (int)Quizzes.WRONG;
         }
 
         public void SelectAnswer(int index)
