@@ -501,12 +501,12 @@ namespace Trigger {
                     EnterIdle();
 
 				// wholistic scoring
-                if (PlayerPrefs.HasKey("quiz" + (quiz.Image).ToString()))
-                    _sessionScore -= PlayerPrefs.GetInt("quiz" + (quiz.Image).ToString());
+                if (PlayerPrefs.HasKey("quiz" + quiz.Image.ToString()))
+                    _sessionScore -= PlayerPrefs.GetInt("quiz" + quiz.Image.ToString());
                 if (QuizMode == (int)Quizzes.CORRECT)
                 {
                     _sessionScore += 5000;
-                    PlayerPrefs.SetInt("quiz" + (quiz.Image).ToString(), 5000);
+                    PlayerPrefs.SetInt("quiz" + quiz.Image.ToString(), 5000);
                 }
 
                 Debug.Log("session score: " + _sessionScore);

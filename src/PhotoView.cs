@@ -136,9 +136,7 @@ namespace Trigger
         {
             Vector3 p0 = pressEventCamera.ScreenToWorldPoint(Vector3.zero);
             Vector3 p1 = pressEventCamera.ScreenToWorldPoint(screenDelta);
-            Vector3 dv = p1 - p0;
-
-            return dv;
+            return p1 - p0;
         }
 
     }

@@ -34,21 +34,20 @@ namespace Trigger
             image.texture = currentTexture;
             image.color = Color.white;  // prevent image from being tinted
 
-            bool front = isFrontFacing;
             bool vert = currentTexture.videoVerticallyMirrored;
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
               vert = true;
             }
 
-            transform.localScale = new Vector3(front ? -1 : 1, vert ? -1 : 1, 1);
+            transform.localScale = new Vector3(isFrontFacing ? -1 : 1, vert ? -1 : 1, 1);
             transform.localRotation = Quaternion.AngleAxis(currentTexture.videoRotationAngle, Vector3.back);
 			
 			
 			Vector2 parent = transform.parent.GetComponent<RectTransform>().rect.size;
 			
 			float pAspect = parent.x / parent.y;
-			float sAspect = (float) currentTexture.width / (float) currentTexture.height;
+			float sAspect = (float) currentTexture.width / currentTexture.height;
 			
 			 if (pAspect <= sAspect)
 			{
