@@ -88,9 +88,9 @@ namespace Trigger
                 Vector2 p2_end = eventData.position;
                 float dist = Vector2.Distance(p1_start, p2_end) - Vector2.Distance(p1_start, p2_start);
 
-                Vector3 p_s = ScreenToWorldDelta(eventData.pressEventCamera, new Vector2(dist, 0));
-                float dxdy = p_s.x / _rectTransform.sizeDelta.magnitude;
-                transform.localScale += Vector3.one * dxdy;
+                Vector3 pinchDelta = ScreenToWorldDelta(eventData.pressEventCamera, new Vector2(dist, 0));
+                float scaleDelta = pinchDelta.x / _rectTransform.sizeDelta.magnitude;
+                transform.localScale += Vector3.one * scaleDelta;
 
                 if (transform.localScale.x < 1)
                 {
